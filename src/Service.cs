@@ -17,6 +17,7 @@ namespace EnableService
 
         private const string _startMode = "StartMode";
         private const string _disabled = "Disabled";
+        private const string _manual = "Manual";
         private const string _state = "State";
         private const string _running = "Running";
         private const string _changeStartMode = "ChangeStartMode";
@@ -71,7 +72,8 @@ namespace EnableService
                     if (string.Compare(management[_startMode].ToString(), _disabled, StringComparison.Ordinal) == 0)
                     {
                         ManagementBaseObject managementParams = management.GetMethodParameters(_changeStartMode);
-                        // ChangeStartMode is invoked with its default parameters; a nonzero return
+                        managementParams[_startMode] = _manual;
+                        // ChangeStartMode is invoked with the Manual start mode; a nonzero return
                         // value is a WMI failure code.
                         ManagementBaseObject managementName = management.InvokeMethod(_changeStartMode, managementParams, null);
                         if (managementName != null)

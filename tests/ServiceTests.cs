@@ -32,6 +32,12 @@ namespace EnableService.Tests
         }
 
         [Fact]
+        public void StartActionEnablesDisabledService()
+        {
+            Assert.Equal(new[] { "Spooler,Running,Manual" }, Run("Spooler,Stopped,Disabled\n", "0", "Spooler"));
+        }
+
+        [Fact]
         public void StopActionStopsRunningService()
         {
             Assert.Equal(new[] { "W32Time,Stopped,Auto" }, Run("W32Time,Running,Auto\n", "1", "W32Time"));
