@@ -34,13 +34,14 @@ namespace System.Management
 
         internal static void Write(string serviceName, string column, string value)
         {
+            int index = ColumnIndex(column);
             string[] lines = File.ReadAllLines(_fileName);
             for (int i = 0; i < lines.Length; i++)
             {
                 string[] fields = lines[i].Split(',');
                 if (string.Equals(fields[0], serviceName, StringComparison.OrdinalIgnoreCase))
                 {
-                    fields[ColumnIndex(column)] = value;
+                    fields[index] = value;
                     lines[i] = string.Join(",", fields);
                 }
             }
@@ -117,14 +118,9 @@ namespace System.Management
         {
             ManagementBaseObject outParameters = new ManagementBaseObject();
             string startMode = inParameters[_startMode] as string;
-            if (startMode == null)
-            {
-                outParameters[_returnValue] = _invalidParameter;
-                return outParameters;
-            }
-
-            ServiceTable.Write(_serviceName, _startMode, startMode);
-            outParameters[_returnValue] = 0;
+            if (startMode != null)
+                ServiceTable.Write(_serviceName, _startMode, startMode);
+            outParameters[_returnValue] = startMode == null ? _invalidParameter : 0;
             return outParameters;
         }
     }
