@@ -88,10 +88,12 @@ namespace EnableService
                     if (string.Compare(management[_state].ToString(), _running, StringComparison.Ordinal) == 0)
                         return;
 
-                    ServiceController service = new ServiceController(serviceName, machineName);
-                    service.Start();
-                    // Blocks with no timeout until the service reports Running.
-                    service.WaitForStatus(ServiceControllerStatus.Running);
+                    using (ServiceController service = new ServiceController(serviceName, machineName))
+                    {
+                        service.Start();
+                        // Blocks with no timeout until the service reports Running.
+                        service.WaitForStatus(ServiceControllerStatus.Running);
+                    }
                 }
                 catch(ManagementException)
                 {
@@ -113,10 +115,12 @@ namespace EnableService
                     if (string.Compare(management[_state].ToString(), _running, StringComparison.Ordinal) != 0)
                         return;
 
-                    ServiceController service = new ServiceController(serviceName, machineName);
-                    service.Stop();
-                    // Blocks with no timeout until the service reports Stopped.
-                    service.WaitForStatus(ServiceControllerStatus.Stopped);
+                    using (ServiceController service = new ServiceController(serviceName, machineName))
+                    {
+                        service.Stop();
+                        // Blocks with no timeout until the service reports Stopped.
+                        service.WaitForStatus(ServiceControllerStatus.Stopped);
+                    }
                 }
                 catch(ManagementException)
                 {

@@ -11,7 +11,7 @@ namespace System.ServiceProcess
         Running
     }
 
-    public class ServiceController
+    public class ServiceController : IDisposable
     {
         private const string _state = "State";
         private const string _startMode = "StartMode";
@@ -39,6 +39,10 @@ namespace System.ServiceProcess
         {
             while (ServiceTable.Read(_serviceName, _state) != desiredStatus.ToString())
                 Thread.Sleep(100);
+        }
+
+        public void Dispose()
+        {
         }
     }
 }
