@@ -75,10 +75,10 @@ namespace EnableService
                         managementParams[_startMode] = _manual;
                         // ChangeStartMode is invoked with the Manual start mode; a nonzero return
                         // value is a WMI failure code.
-                        ManagementBaseObject managementName = management.InvokeMethod(_changeStartMode, managementParams, null);
-                        if (managementName != null)
+                        ManagementBaseObject managementResult = management.InvokeMethod(_changeStartMode, managementParams, null);
+                        if (managementResult != null)
                         {
-                            int result = Convert.ToInt32(managementName[_returnValue], CultureInfo.CurrentCulture);
+                            int result = Convert.ToInt32(managementResult[_returnValue], CultureInfo.CurrentCulture);
                             if (result != 0)
                                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Error while changing the startup type: {0}", result));
                         }
